@@ -43,7 +43,7 @@ namespace nxc4ev3_gui
 		{
 			return (T)form.Controls.Find(name, true)[0];
 		}
-		private string log { get { return control<TextBox>("outputbox").Text; } }
+		private string Log { get { return control<TextBox>("outputbox").Text; } }
 
 		private string nxc(string name, string source)
 		{
@@ -82,9 +82,9 @@ namespace nxc4ev3_gui
 		public void MissingFileOrFolderIsRefused()
 		{
 			click("compilebutton", Path.Combine(dir, "none.nxc"), res);
-			Assert.AreEqual(MainForm.LogHead + "Error: NXC file not found." + NL, log);
+			Assert.AreEqual(MainForm.LogHead + "Error: NXC file not found." + NL, Log);
 			click("uploadbutton", nxc("prog", "task main()\n{\n}\n"), Path.Combine(dir, "none"));
-			Assert.AreEqual(MainForm.LogHead + "Error: NXC file not found." + NL + "Error: resource directory not found." + NL, log);
+			Assert.AreEqual(MainForm.LogHead + "Error: NXC file not found." + NL + "Error: resource directory not found." + NL, Log);
 		}
 
 		[Test]
@@ -96,18 +96,18 @@ namespace nxc4ev3_gui
 			Assert.AreEqual(40, BitConverter.ToUInt16(elf, 18), "e_machine is ARM");
 			StringAssert.Contains("int main(void)", File.ReadAllText(Path.Combine(dir, "prog.c")));
 			Assert.AreEqual(new[] { Path.Combine(res, "beep.rsf") }, File.ReadAllLines(Path.Combine(dir, "prog.dl")));
-			StringAssert.Contains("[info] C output can be found here: " + Path.Combine(dir, "prog.c") + NL, log);
-			StringAssert.Contains("[info] ELF binary can be found here: " + Path.Combine(dir, "prog.elf") + NL, log);
+			StringAssert.Contains("[info] C output can be found here: " + Path.Combine(dir, "prog.c") + NL, Log);
+			StringAssert.Contains("[info] ELF binary can be found here: " + Path.Combine(dir, "prog.elf") + NL, Log);
 
 			click("compilebutton", nxc("broken", "task main()\n{\n\tnot C;\n}\n"), res);
-			StringAssert.Contains("[info] C output can be found here: ", log);
-			StringAssert.DoesNotContain("[info] ELF", log);
+			StringAssert.Contains("[info] C output can be found here: ", Log);
+			StringAssert.DoesNotContain("[info] ELF", Log);
 			Assert.IsFalse(File.Exists(Path.Combine(dir, "broken.elf")));
 
 			// The worker's first step, clearing the log, waits for the events that wait() pumps.
 			control<Button>("compilebutton").PerformClick();
 			control<Button>("compilebutton").PerformClick();
-			StringAssert.EndsWith("Cannot start: another operation is running." + NL, log);
+			StringAssert.EndsWith("Cannot start: another operation is running." + NL, Log);
 			wait();
 		}
 
@@ -118,17 +118,17 @@ namespace nxc4ev3_gui
 			string beep = Path.Combine(res, "beep.rsf");
 			string prj = Path.Combine(Path.Combine(dir, "brick"), "prjs");
 			click("uploadbutton", file, res);
-			StringAssert.Contains("MKDIR succeeded", log);
-			StringAssert.EndsWith("[status] --- Upload of file [" + beep + "] succeeded. ---" + NL, log);
+			StringAssert.Contains("MKDIR succeeded", Log);
+			StringAssert.EndsWith("[status] --- Upload of file [" + beep + "] succeeded. ---" + NL, Log);
 			CollectionAssert.AreEquivalent(new[] { "beep.rsf", "prog.elf", "prog.rbf" }, Directory.GetFiles(Path.Combine(prj, "prog")).Select(Path.GetFileName));
 			FileAssert.AreEqual(Path.Combine(dir, "prog.elf"), Path.Combine(Path.Combine(prj, "prog"), "prog.elf"));
 
 			click("uploadbutton", file, res);
-			StringAssert.Contains("[status] --- MKDIR failed - Previous program found. This failure is harmless. ---", log);
-			StringAssert.EndsWith("[status] --- Upload of file [" + beep + "] succeeded. ---" + NL, log);
+			StringAssert.Contains("[status] --- MKDIR failed - Previous program found. This failure is harmless. ---", Log);
+			StringAssert.EndsWith("[status] --- Upload of file [" + beep + "] succeeded. ---" + NL, Log);
 
 			click("uploadbutton", nxc("other", "task main()\n{\n}\n"), res);
-			StringAssert.EndsWith("[status] --- Native file upload failed. ---" + NL, log);
+			StringAssert.EndsWith("[status] --- Native file upload failed. ---" + NL, Log);
 			CollectionAssert.IsEmpty(Directory.GetFiles(Path.Combine(prj, "other")));
 		}
 	}
