@@ -10,40 +10,36 @@ namespace nxc4ev3_gui
 	{
 		public static string NXC2CCFlags(string nxcFile, string resDir, string outDir)
 		{
-			return string.Join(" ", quote(nxcFile), quote(resDir), quote(Files.OutFileC(nxcFile, outDir)), quote(Files.OutFileDL(nxcFile, outDir)));
+			return quoted(nxcFile, resDir, Files.OutFileC(nxcFile, outDir), Files.OutFileDL(nxcFile, outDir));
 		}
 		public static string GCCFlags(string nxcFile, string resDir, string outDir)
 		{
-			return string.Concat("-Os -o ", quote(Files.OutFileELF(nxcFile, outDir)), " ", quote(Files.OutFileC(nxcFile, outDir)));
+			return "-Os -o " + quoted(Files.OutFileELF(nxcFile, outDir), Files.OutFileC(nxcFile, outDir));
 		}
 		public static string DuderFlagsRbf(string nxcFile, string resDir, string outDir)
 		{
-			return string.Concat("mkrbf ", quote(remoteFile(nxcFile, ".elf")), " ", quote(Files.OutFileRBF(nxcFile, outDir)));
+			return "mkrbf " + quoted(remoteFile(nxcFile, ".elf"), Files.OutFileRBF(nxcFile, outDir));
 		}
 		public static string DuderFlagsMkdir(string nxcFile, string resDir, string outDir)
 		{
-			return string.Concat("mkdir ", quote(remoteDir(nxcFile)));
+			return "mkdir " + quoted(remoteDir(nxcFile));
 		}
 		public static string DuderFlagsElfUp(string nxcFile, string resDir, string outDir)
 		{
-			return upload(Files.OutFileELF(nxcFile, outDir), remoteFile(nxcFile, ".elf"));
+			return "up " + quoted(Files.OutFileELF(nxcFile, outDir), remoteFile(nxcFile, ".elf"));
 		}
 		public static string DuderFlagsRbfUp(string nxcFile, string resDir, string outDir)
 		{
-			return upload(Files.OutFileRBF(nxcFile, outDir), remoteFile(nxcFile, ".rbf"));
+			return "up " + quoted(Files.OutFileRBF(nxcFile, outDir), remoteFile(nxcFile, ".rbf"));
 		}
 		/// <summary>
 		/// Sends one file of the download list into the program's folder under its own name.
 		/// </summary>
 		public static string DuderFlagsUp(string nxcFile, string localFile)
 		{
-			return upload(localFile, remoteDir(nxcFile) + Path.GetFileName(localFile));
+			return "up " + quoted(localFile, remoteDir(nxcFile) + Path.GetFileName(localFile));
 		}
 
-		private static string upload(string localFile, string remoteFile)
-		{
-			return string.Concat("up ", quote(localFile), " ", quote(remoteFile));
-		}
 		private static string remoteDir(string nxcFile)
 		{
 			return "../prjs/" + Path.GetFileNameWithoutExtension(nxcFile) + "/";
@@ -52,9 +48,12 @@ namespace nxc4ev3_gui
 		{
 			return remoteDir(nxcFile) + Path.GetFileNameWithoutExtension(nxcFile) + extension;
 		}
-		private static string quote(string path)
+		/// <summary>
+		/// Puts each path in double quotes, so paths with spaces stay one argument.
+		/// </summary>
+		private static string quoted(params string[] paths)
 		{
-			return "\"" + path + "\"";
+			return "\"" + string.Join("\" \"", paths) + "\"";
 		}
 	}
 }
