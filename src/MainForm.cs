@@ -48,14 +48,14 @@ namespace nxc4ev3_gui
 		{
 			DialogResult res = nxcfiledialog.ShowDialog(this);
 			if (res == DialogResult.OK) {
-				string dir = nxcfiledialog.FileName;
-				nxcfilebox.Text = dir;
+				string file = nxcfiledialog.FileName;
+				nxcfilebox.Text = file;
 				// The resource folder defaults to the source file's folder only while it is empty,
 				// so a folder the user already chose is never overwritten.
 				if (resdirbox.Text.Length == 0) {
-					string dir2 = Directory.GetParent(dir).FullName;
-					resdirbox.Text = dir2;
-					resdirdialog.SelectedPath = dir2;
+					string dir = Directory.GetParent(file).FullName;
+					resdirbox.Text = dir;
+					resdirdialog.SelectedPath = dir;
 				}
 			}
 		}
