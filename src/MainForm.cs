@@ -13,7 +13,7 @@ namespace nxc4ev3_gui
 	/// </summary>
 	public class MainForm: Form
 	{
-		public static readonly string LogHead = ("Command output will be shown here." + Environment.NewLine);
+		public static readonly string LogHead = "Command output will be shown here." + Environment.NewLine;
 
 		private Thread execThread;
 		private ProcessRunner run;
@@ -63,8 +63,7 @@ namespace nxc4ev3_gui
 		{
 			DialogResult res = resdirdialog.ShowDialog(this);
 			if (res == DialogResult.OK) {
-				string dir = resdirdialog.SelectedPath;
-				resdirbox.Text = dir;
+				resdirbox.Text = resdirdialog.SelectedPath;
 			}
 		}
 
@@ -173,8 +172,7 @@ namespace nxc4ev3_gui
 			using (StreamReader file = File.OpenText(Files.OutFileDL(NXCFile, OutDir))) {
 				while(! file.EndOfStream) {
 					// one upload per line
-					string line = file.ReadLine();
-					line = line.Trim();
+					string line = file.ReadLine().Trim();
 					// Surrounding whitespace is trimmed and blank lines are skipped, so trailing
 					// newlines cause no empty upload.
 					if (line.Length != 0) {
@@ -283,7 +281,7 @@ namespace nxc4ev3_gui
 			compilebutton.Click += new System.EventHandler (compilebutton_Click);
 			mainTable.SetColumnSpan (outputbox, 3);
 			outputbox.Dock = DockStyle.Fill;
-			outputbox.Font = new System.Drawing.Font ("Courier New", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			outputbox.Font = new System.Drawing.Font ("Courier New", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			outputbox.Location = new System.Drawing.Point (3, 87);
 			outputbox.Multiline = true;
 			outputbox.Name = "outputbox";
